@@ -18,8 +18,8 @@ internal partial class Choreo {
 
   public static V3 Rot(Q q, V3 v) { V3 u = new V3(q.X, q.Y, q.Z); V3 uv = V3.Cross(u, v) * 2f; return v + uv * q.W + V3.Cross(u, uv); }
   static V3 Loop(float th, float morph, float t) {
-    float c = Sin(th), s = Cos(th);
-    V3 lemn = new V3(1.55f * s, 0.62f * c * (1 + 0.2f * Sin(2 * th + t * 0.6)) + 0.1f * Sin(3 * th - t * 0.8), 0.42f * Sin(2 * th) + 0.15f * Cos(3 * th + t * 0.5));
+    float s = Sin(th), c = Cos(th);
+    V3 lemn = new V3(1.55f * c, 0.62f * s * (1 + 0.2f * Sin(2 * th + t * 0.6)) + 0.1f * Sin(3 * th - t * 0.8), 0.42f * Sin(2 * th) + 0.15f * Cos(3 * th + t * 0.5));
     V3 P = jarShape.At(th / (float)(2 * Math.PI));
     V3 jar = new V3(P.X, P.Y, 0.12f * Sin(3 * th));
     V3 L = V3.Lerp(lemn, jar, morph);
