@@ -54,11 +54,10 @@ internal partial class Choreo {
       if (i == 0 && k == 0) calm = 1f;
       a[i].R = a[i].R * Q.Slerp(Spin(i, t), Q.Id, calm);
       float flk = Hash(i, 61) * 6.28f;
-      int knd = Kind[i];
-      if (knd == 0) a[i].A = Sin(t * 9 + flk);              // lamp
-      else if (knd == 6) a[i].A = Sin(t * 2.2 + flk);       // rich ball
-      else if (knd == 2) a[i].A = (float)Math.Max(0, Math.Sin(t * 1.3 + flk));   // jar
-      else if (knd == 3) a[i].A = Sin(t * 0.7 + flk);       // bulb
+      if (k == 0) a[i].A = Sin(t * 9 + flk);              // lamp
+      else if (k == 6) a[i].A = Sin(t * 2.2 + flk);       // rich ball
+      else if (k == 2) a[i].A = (float)Math.Max(0, Math.Sin(t * 1.3 + flk));   // jar
+      else if (k == 3) a[i].A = Sin(t * 0.7 + flk);       // bulb
       else a[i].A = 0;
     }
   }
