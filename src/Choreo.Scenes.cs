@@ -20,9 +20,9 @@ internal partial class Choreo {
     int N = nLanes * perLane;
     Ensure(N);
     Pose[] dst = toB ? b : a;
-    V3 Mo = new V3(0.65f * aspect * Sin(0.06 * t + 1), 0.45f * (Sin(0.08 * t)), 0);
+    V3 Mo = new V3(0.65f * aspect * Sin(0.06 * t + 1), 0.45f * Sin(0.08 * t), 0);
     float wk = 0.28559935f;
-    float tL = t + 0.6f * ((t - Sin(wk * t) / wk));
+    float tL = t + 0.6f * (t - Sin(wk * t) / wk);
     float Bl = 0.5f - 0.5f * Cos(wk * t);
     for (int L = 0; L < nLanes; L++) {
       float y0 = -1.15f + L * dw;
@@ -38,7 +38,7 @@ internal partial class Choreo {
         float ax = y0 + 0.08f * Sin(xW) + 0.03f * Sin(x0 * 2.7 - L);
         float slp = 0.11f * Cos(xW);
         float ln = Upright(k) ? 0.05f * Sin(t * 0.9 + i * 1.7) : 0.02f * Sin(t * 0.7 + i);
-        V3 ph = new V3(x0, (ax + ln), amp + 0.10f * (Sin(t * 0.3 + i)));
+        V3 ph = new V3(x0, ax + ln, amp + 0.10f * Sin(t * 0.3 + i));
         float bt = Beat(t - (ph - Mo).Len * 0.6f);
         ph = ph + new V3(0, 0, 0.06f * bt + 0.05f * Bl);
         Q r;
