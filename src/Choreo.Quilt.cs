@@ -73,9 +73,9 @@ internal partial class Choreo {
       V3 Pc = Loop(th, mk, t);
       V3 tg = (Loop(th + 0.01f, mk, t) - Pc).Norm;
       V3 nm = V3.Cross(tg, new V3(0, 0, 1)).Norm, bn = V3.Cross(tg, nm);
-      if (ci < 2) { float oo = th * 6 + t * 0.8f + ci * 3.14159f; Pc = Pc + (nm * Cos(oo) + bn * Sin(oo)) * (0.18f - 0.15f * mk); }
+      if (ci < 2) { float twist = th * 6 + t * 0.8f + ci * 3.14159f; Pc = Pc + (nm * Cos(twist) + bn * Sin(twist)) * (0.18f - 0.15f * mk); }
       Pose sp = new Pose { P = new V3(Pc.X * 1.05f, Pc.Y, Pc.Z - 0.15f) };
-      if (Facing(k0)) { float jj = Math.Max(-0.6f, Math.Min(0.6f, (float)Math.Atan2(tg.Y, Math.Abs(tg.X)))); sp.R = Q.Axis(new V3(0, 0, 1), tg.X < 0 ? -jj : jj) * Q.Axis(new V3(0, 1, 0), tg.X < 0 ? (float)Math.PI : 0f); }
+      if (Facing(k0)) { float tilt = Math.Max(-0.6f, Math.Min(0.6f, (float)Math.Atan2(tg.Y, Math.Abs(tg.X)))); sp.R = Q.Axis(new V3(0, 0, 1), tg.X < 0 ? -tilt : tilt) * Q.Axis(new V3(0, 1, 0), tg.X < 0 ? (float)Math.PI : 0f); }
       else sp.R = Q.Axis(new V3(0, 0, 1), -0.2f * (float)Math.Atan2(tg.Y, tg.X) * (1 - mk)) * Q.Axis(new V3(0, 1, 0), 0.4f * Sin(th * 2 + t * 0.4)) * Q.Axis(new V3(1, 0, 0), 0.15f * Sin(t * 0.5 + i));
       sp.S = (ci < 2 ? 0.12f : 0.105f) * (1 - 0.28f * mk) / dens;
       sp.Glow = 0.35f + 0.65f * (float)Math.Pow(0.5 + 0.5 * Math.Sin(th * 4 - t * 1.6 + ci), 4);
